@@ -32,8 +32,8 @@ namespace ObleZa.SilentHunter5 {
 			Trace.WriteLine("RalvoNo constructor");
 			installpath = installpathpassed;
 			// Read information from the data\Roster\Names.cfg and data\Roster\SOANNames.cfg
-			string								shipnamesfile = installpath + "\\data\\Roster\\Names.cfg";
-			string								soannamesfile = installpath + "\\data\\Roster\\SOANNames.cfg";
+			string								shipnamesfile = Path.Combine(installpath, "data", "Roster", "Names.cfg");
+			string								soannamesfile = Path.Combine(installpath, "data", "Roster", "SOANNames.cfg");
 			List<string>						rawcountriesfromfile = new List<string>();
 			List<string>						rawcountriesfromfile2 = new List<string>();
 			List<string>						rawcategoryfromfile = new List<string>();
@@ -105,20 +105,20 @@ namespace ObleZa.SilentHunter5 {
 			}
 
 			// Read all ships and their details from all folders in our install path + \Sea
-			string							seadir = installpath + "\\data\\Sea";
+			string							seadir = Path.Combine(installpath, "data", "Sea");
 			string[]						seadirfolders = Directory.GetDirectories(seadir);
 			foreach (string seadirfolder in seadirfolders) {
 				// Find the info we need from each unit's cfg file
 				string						seafolder = seadirfolder;
 				// Find the last back backslash as any remaining characters are the seafoldername
-				if (seafolder[seafolder.Length - 1] == '\\') {
+				if (seafolder[seafolder.Length - 1] == Path.DirectorySeparatorChar) {
 					Trace.WriteLine("RalvoNo: \\ found as last character in seafolder!");
 					seafolder = seafolder.Substring(0, seafolder.Length - 1);
 				}
-				string						seafoldername = seafolder.Substring(seafolder.LastIndexOf("\\") + 1);
+				string						seafoldername = seafolder.Substring(seafolder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 				// A unit's cfg is expected inside its own folder and named after that folder.
 				// Example: Sea\Foo\Foo.cfg.
-				string						seafoldercfg = seafolder + "\\" + seafoldername + ".cfg";
+				string						seafoldercfg = Path.Combine(seafolder, seafoldername + ".cfg");
 				if (File.Exists(seafoldercfg)) {
 					string					foundequivalentshipname = RALSADEXFileUtils.FindEntryInFile(seafoldercfg, "ClassName", true, ";");
 					if (foundequivalentshipname != null) {
@@ -176,7 +176,7 @@ namespace ObleZa.SilentHunter5 {
 				}
 
 				// Run through the unit cfgs of every country and record the countries and dates of the units whose class name matches
-				string[]					objorunitsfolders = Directory.GetDirectories(installpath + "\\data\\Roster");		// Contains the names of countries
+				string[]					objorunitsfolders = Directory.GetDirectories(Path.Combine(installpath, "data", "Roster"));		// Contains the names of countries
 				// The whole Roster folder is rescanned once for every ship. Every unit file is
 				// read, and its dates parsed, before its class is compared.
 				foreach (string objorunitsfolder in objorunitsfolders) {
@@ -184,14 +184,14 @@ namespace ObleZa.SilentHunter5 {
 					string					seafolder = objorunitsfolder;
 
 					// Find the last back backslash as any remaining characters are the country name
-					if (seafolder[seafolder.Length - 1] == '\\') {
+					if (seafolder[seafolder.Length - 1] == Path.DirectorySeparatorChar) {
 						Trace.WriteLine("RalvoNo: \\ found as last character in country!");
 						seafolder = seafolder.Substring(0, seafolder.Length - 1);
 					}
-					objorunitsfoldername = seafolder.Substring(seafolder.LastIndexOf("\\") + 1);
+					objorunitsfoldername = seafolder.Substring(seafolder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 					// The above folder contains a Sea subfolders
-					if (Directory.Exists(seafolder + "\\Sea")) {
-						string[]			objorunitsfiles = Directory.GetFiles(seafolder + "\\Sea");
+					if (Directory.Exists(Path.Combine(seafolder, "Sea"))) {
+						string[]			objorunitsfiles = Directory.GetFiles(Path.Combine(seafolder, "Sea"));
 						foreach (string objorunitscfg in objorunitsfiles) {
 							string			foundclassname = RALSADEXFileUtils.FindEntryInFile(objorunitscfg, "ClassName", true, ";");
 							string			foundappearancedatestring = RALSADEXFileUtils.FindEntryInFile(objorunitscfg, "AppearanceDate", true, ";");
