@@ -444,14 +444,11 @@ namespace ObleZa.SilentHunter5 {
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 0;
 				}
-				// The loop bound "count" is the index just before the starting position, wrapped
-				// to the last index when the start is 0. It never changes. The loop moves forward
-				// one ship at a time, wrapping past the end, and stops once the index reaches that
-				// bound. So from start s it checks s+1, s+2 and onward to s-1, each at most once.
-				// Start s itself is not checked. This is why callers step the index back by one
-				// first: the ship they want re-tested comes up first. With a one-ship list the
-				// bound equals the start, so the loop body never runs.
-				for (int count = ((currentshipindexincategory - 1 < 0) ? (categories[currentcategory] as List<categoriesstruct>).Count - 1 : currentshipindexincategory - 1); count != currentshipindexincategory; ) {
+				// The loop runs once for every ship of the category. It moves forward one ship at
+				// a time, wrapping past the end, so from start s it checks s+1, s+2 and onward to
+				// s itself, each once: the start ship comes last. This is why callers step the
+				// index back by one first: the ship they want re-tested comes up first.
+				for (int count = 0; count < (categories[currentcategory] as List<categoriesstruct>).Count; count++) {
 					currentshipindexincategory++;
 					if (currentshipindexincategory >= (categories[currentcategory] as List<categoriesstruct>).Count) {
 						currentshipindexincategory = 0;
@@ -490,10 +487,9 @@ namespace ObleZa.SilentHunter5 {
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 0;
 				}
-				// Mirror of the forward search. The bound is the index just after the start,
-				// wrapped to 0 past the end. The index steps backward with wraparound, so from
-				// start s it checks s-1, s-2 and onward to s+1.
-				for (int count = ((currentshipindexincategory + 1 >= (categories[currentcategory] as List<categoriesstruct>).Count) ? 0 : currentshipindexincategory + 1); count != currentshipindexincategory; ) {
+				// Mirror of the forward search. The index steps backward with wraparound, so from
+				// start s it checks s-1, s-2 and onward to s itself, the start ship last.
+				for (int count = 0; count < (categories[currentcategory] as List<categoriesstruct>).Count; count++) {
 					currentshipindexincategory--;
 					if (currentshipindexincategory < 0) {
 						currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;

@@ -14,6 +14,15 @@ namespace ObleZa.SilentHunter5.Tests {
 			return new RalvoNo(Path.Combine(AppContext.BaseDirectory, "stubs"));
 		}
 
+		private static RalvoNo loadat(string category) {
+			RalvoNo							manual = load();
+
+			while (manual.GetCurrentCategory() != category) {
+				manual.NextCategory(anydate);
+			}
+			return manual;
+		}
+
 		private static List<string> categoriesof(RalvoNo manual) {
 			List<string>					found = new List<string>();
 
@@ -43,6 +52,26 @@ namespace ObleZa.SilentHunter5.Tests {
 			Assert.Equal("United States", fletcher.realcountryname);
 			Assert.Equal(new DateTime(1942, 6, 1), fletcher.startdate);
 			Assert.Equal(new DateTime(1946, 1, 1), fletcher.enddate);
+		}
+
+		[Fact]
+		public void acategoryofoneshipshowsit() {
+			RalvoNo							manual = loadat("Battleship");
+
+			Assert.Equal(new List<string> { "Iowa", "BBIowa" }, manual.GetCurrentShipInCategory());
+			Assert.Equal("Iowa", manual.NextShipInCategory(anydate)[0]);
+			Assert.Equal("Iowa", manual.PreviousShipInCategory(anydate)[0]);
+		}
+
+		[Fact]
+		public void afiltersetonthefirstshipreachesthelastandpreviousstaysonit() {
+			RalvoNo							manual = loadat("Destroyer");
+			string							last = manual.PreviousShipInCategory(anydate)[0];
+
+			manual.NextShipInCategory(anydate);
+			manual.SetBowShapeFilter(last == "Clemson" ? "plumb" : "raked", anydate);
+			Assert.Equal(last, manual.GetCurrentShipInCategory()[0]);
+			Assert.Equal(last, manual.PreviousShipInCategory(anydate)[0]);
 		}
 	}
 }
