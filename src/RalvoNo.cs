@@ -175,6 +175,10 @@ namespace ObleZa.SilentHunter5 {
 					categories[shipnamesfromfile.recmanualcategory].Add(new categoriesstruct(shipnamesfromfile.shipname, shipnamesfromfile.islands, shipnamesfromfile.superstructures, shipnamesfromfile.bowshape, shipnamesfromfile.funnels));
 				}
 
+				if (!datesandcountries.ContainsKey(shipnamesfromfile.shipname)) {
+					// First instance of this shipname. Its list stays empty when no country has a unit of its class
+					datesandcountries[shipnamesfromfile.shipname] = new List<datesandcountriesstruct>();
+				}
 				// Run through the unit cfgs of every country and record the countries and dates of the units whose class name matches
 				string[]					objorunitsfolders = Directory.GetDirectories(Path.Combine(installpath, "data", "Roster"));		// Contains the names of countries
 				// The whole Roster folder is rescanned once for every ship. Every unit file is
@@ -209,10 +213,6 @@ namespace ObleZa.SilentHunter5 {
 							// list.
 							if (shipnamesfromfile.sclass == foundclassname) {
 								// This is the same class as our current ship name, now go through any countries our current class is used by and add all appearance/disappearance dates that the class is used including their real country names
-								if (!datesandcountries.ContainsKey(shipnamesfromfile.shipname)) {
-									// First instance of this class for this shipname
-									datesandcountries[shipnamesfromfile.shipname] = new List<datesandcountriesstruct>();
-								}
 								if (datesandcountries.ContainsKey(shipnamesfromfile.shipname)) {
 									string realactivecountryname = objorunitsfoldername;
 									if (countriesdictionary.ContainsKey(objorunitsfoldername)) {
@@ -254,8 +254,6 @@ namespace ObleZa.SilentHunter5 {
 				string					displaycountries = "\r\nSOAN ships by country:\n\n";
 				foreach (shipstruct displaytheclass in shipnamesfromfiles) {
 					displaycountries += "\tSeaFolderName=" + displaytheclass.seafoldername + "\tShipName=" + displaytheclass.shipname + "\tRecManualCategory=" + displaytheclass.recmanualcategory + "\tIslands=" + displaytheclass.islands + "\tSuperStructures=" + displaytheclass.superstructures + "\tBowShape=" + displaytheclass.bowshape + "\tFunnels=" + displaytheclass.funnels + "\tClass=" + displaytheclass.sclass + ":\n";
-					// This throws for any ship with no matching roster unit, because no dates list
-					// was created for it. The catch below only affects this log output.
 					foreach (datesandcountriesstruct displaycountry in (datesandcountries[displaytheclass.shipname] as List<datesandcountriesstruct>)) {
 						displaycountries += "\t\tCountry=" + displaycountry.countryname + "\tAD=" + displaycountry.startdate + "\tDD=" + displaycountry.enddate + "\n";
 					}

@@ -125,6 +125,8 @@ namespace ObleZa.SilentHunter5.Tests {
 			Assert.Equal("GB=Great Britain 19400901-19450601,USA=United States 19200101-19400901", countriesof(manual));
 			manual.SetSOANToUnit("Mogami", anydate);
 			Assert.Equal("JAP=JAP 19350728-19441025", countriesof(manual));
+			Assert.Equal("Agano", manual.NextShipInCategory(anydate)[0]);
+			Assert.Equal("", countriesof(manual));
 		}
 
 		[Fact]
