@@ -135,7 +135,7 @@ namespace ObleZa.SilentHunter5 {
 							// SOANNames.cfg. A category with no entry keeps its raw value from the
 							// unit cfg.
 							if (categoriesdictionary.ContainsKey(foundrecmanualcategory)) {
-								foundrecmanualcategory = categoriesdictionary[foundrecmanualcategory] as string;
+								foundrecmanualcategory = categoriesdictionary[foundrecmanualcategory];
 							}
 							if (File.Exists(shipnamesfile)) {
 								// Names.cfg is looked up with the class name as the key to get a
@@ -216,7 +216,7 @@ namespace ObleZa.SilentHunter5 {
 								if (datesandcountries.ContainsKey(shipnamesfromfile.shipname)) {
 									string realactivecountryname = objorunitsfoldername;
 									if (countriesdictionary.ContainsKey(objorunitsfoldername)) {
-										realactivecountryname = countriesdictionary[objorunitsfoldername] as string;
+										realactivecountryname = countriesdictionary[objorunitsfoldername];
 									}
 									datesandcountries[shipnamesfromfile.shipname].Add(new datesandcountriesstruct(objorunitsfoldername, realactivecountryname, foundappearancedate, founddisappearancedate));
 									// Only the first unit file in a country folder whose class
@@ -241,7 +241,7 @@ namespace ObleZa.SilentHunter5 {
 				string					displaycategories = "SOAN categories and contents:\n\n";
 				foreach (string displaycategory in categories.Keys) {
 					displaycategories += "\t" + displaycategory + ":\n";
-					foreach (categoriesstruct displaytheclass in (categories[displaycategory] as List<categoriesstruct>)) {
+					foreach (categoriesstruct displaytheclass in categories[displaycategory]) {
 						displaycategories += "\t\tClassName=" + displaytheclass.classname + "\tIslands=" + displaytheclass.islands + "\tSuperStructures=" + displaytheclass.superstructures + "\tBowShape=" + displaytheclass.bowshape + "\tFunnels=" + displaytheclass.funnels + "\n";
 					}
 				}
@@ -254,7 +254,7 @@ namespace ObleZa.SilentHunter5 {
 				string					displaycountries = "\r\nSOAN ships by country:\n\n";
 				foreach (shipstruct displaytheclass in shipnamesfromfiles) {
 					displaycountries += "\tSeaFolderName=" + displaytheclass.seafoldername + "\tShipName=" + displaytheclass.shipname + "\tRecManualCategory=" + displaytheclass.recmanualcategory + "\tIslands=" + displaytheclass.islands + "\tSuperStructures=" + displaytheclass.superstructures + "\tBowShape=" + displaytheclass.bowshape + "\tFunnels=" + displaytheclass.funnels + "\tClass=" + displaytheclass.sclass + ":\n";
-					foreach (datesandcountriesstruct displaycountry in (datesandcountries[displaytheclass.shipname] as List<datesandcountriesstruct>)) {
+					foreach (datesandcountriesstruct displaycountry in datesandcountries[displaytheclass.shipname]) {
 						displaycountries += "\t\tCountry=" + displaycountry.countryname + "\tAD=" + displaycountry.startdate + "\tDD=" + displaycountry.enddate + "\n";
 					}
 				}
@@ -296,8 +296,8 @@ namespace ObleZa.SilentHunter5 {
 				// Reset our currentship indexes
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					firstcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[firstcategory] as List<categoriesstruct>).Count - 1;
+					firstcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[firstcategory].Count - 1;
 				}
 
 				NextShipInCategory(cgdt);
@@ -320,7 +320,7 @@ namespace ObleZa.SilentHunter5 {
 
 		public string GetCurrentCategory() {
 			try {
-				return availablecategories[currentcategoryindex] as string;
+				return availablecategories[currentcategoryindex];
 			} catch (Exception exc) {
 				Trace.WriteLine("Exception while retreiving current category. Current category index is " + currentcategoryindex + "\r\n" +
 				                "Exception is " + exc.Message);
@@ -340,8 +340,8 @@ namespace ObleZa.SilentHunter5 {
 					returnvalues.Add(null);
 					return returnvalues;
 				} else {
-					string					currentcategory = availablecategories[currentcategoryindex] as string;
-					string					currentship = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].classname;
+					string					currentcategory = availablecategories[currentcategoryindex];
+					string					currentship = categories[currentcategory][currentshipindexincategory].classname;
 					List<string>			returnvalues = new List<string>();
 					returnvalues.Add(currentship);
 					returnvalues.Add(soan[currentship].seafoldername);
@@ -359,11 +359,11 @@ namespace ObleZa.SilentHunter5 {
 				if (currentshipindexincategory == -1) {
 					return new List<datesandcountriesstruct>();
 				} else {
-					string			currentcategory = availablecategories[currentcategoryindex] as string;
-					string			currentship = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].classname;
+					string			currentcategory = availablecategories[currentcategoryindex];
+					string			currentship = categories[currentcategory][currentshipindexincategory].classname;
 					// Keyed by the ship's display name, the same key used when the dates were
 					// collected in the constructor.
-					return datesandcountries[currentship] as List<datesandcountriesstruct>;
+					return datesandcountries[currentship];
 				}
 			} catch (Exception exc) {
 				Trace.WriteLine("SOAN: Exception while retreiving current ship's countries and dates\r\n" +
@@ -384,14 +384,14 @@ namespace ObleZa.SilentHunter5 {
 
 				// First, lets adjust the above to the current filter
 				currentshipindexincategory = 0;
-				currentcategory = availablecategories[currentcategoryindex] as string;
+				currentcategory = availablecategories[currentcategoryindex];
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 1;
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 				return currentcategory;
@@ -413,14 +413,14 @@ namespace ObleZa.SilentHunter5 {
 
 				// First, lets adjust the above to the current filter
 				currentshipindexincategory = 0;
-				currentcategory = availablecategories[currentcategoryindex] as string;
+				currentcategory = availablecategories[currentcategoryindex];
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 1;
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 				return currentcategory;
@@ -437,7 +437,7 @@ namespace ObleZa.SilentHunter5 {
 		/// </summary>
 		public List<string> NextShipInCategory(DateTime cgdt) {
 			try {
-				string		currentcategory = availablecategories[currentcategoryindex] as string;
+				string		currentcategory = availablecategories[currentcategoryindex];
 
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 0;
@@ -446,17 +446,17 @@ namespace ObleZa.SilentHunter5 {
 				// a time, wrapping past the end, so from start s it checks s+1, s+2 and onward to
 				// s itself, each once: the start ship comes last. This is why callers step the
 				// index back by one first: the ship they want re-tested comes up first.
-				for (int count = 0; count < (categories[currentcategory] as List<categoriesstruct>).Count; count++) {
+				for (int count = 0; count < categories[currentcategory].Count; count++) {
 					currentshipindexincategory++;
-					if (currentshipindexincategory >= (categories[currentcategory] as List<categoriesstruct>).Count) {
+					if (currentshipindexincategory >= categories[currentcategory].Count) {
 						currentshipindexincategory = 0;
 					}
-					string				currentship = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].classname;
-					string				currentbowshape = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].bowshape;
-					string				currentsuperstructures = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].superstructures;
-					string				currentislands = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].islands;
-					string				currentfunnels = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].funnels;
-					List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, (datesandcountries[currentship] as List<datesandcountriesstruct>), cgdt);
+					string				currentship = categories[currentcategory][currentshipindexincategory].classname;
+					string				currentbowshape = categories[currentcategory][currentshipindexincategory].bowshape;
+					string				currentsuperstructures = categories[currentcategory][currentshipindexincategory].superstructures;
+					string				currentislands = categories[currentcategory][currentshipindexincategory].islands;
+					string				currentfunnels = categories[currentcategory][currentshipindexincategory].funnels;
+					List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, datesandcountries[currentship], cgdt);
 					if (filterresults[0] != null && filterresults[1] != null) {
 						return filterresults;
 					}
@@ -480,24 +480,24 @@ namespace ObleZa.SilentHunter5 {
 
 		public List<string> PreviousShipInCategory(DateTime cgdt) {
 			try {
-				string		currentcategory = availablecategories[currentcategoryindex] as string;
+				string		currentcategory = availablecategories[currentcategoryindex];
 
 				if (currentshipindexincategory == -1) {
 					currentshipindexincategory = 0;
 				}
 				// Mirror of the forward search. The index steps backward with wraparound, so from
 				// start s it checks s-1, s-2 and onward to s itself, the start ship last.
-				for (int count = 0; count < (categories[currentcategory] as List<categoriesstruct>).Count; count++) {
+				for (int count = 0; count < categories[currentcategory].Count; count++) {
 					currentshipindexincategory--;
 					if (currentshipindexincategory < 0) {
-						currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+						currentshipindexincategory = categories[currentcategory].Count - 1;
 					}
-					string				currentship = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].classname;
-					string				currentbowshape = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].bowshape;
-					string				currentsuperstructures = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].superstructures;
-					string				currentislands = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].islands;
-					string				currentfunnels = (categories[currentcategory] as List<categoriesstruct>)[currentshipindexincategory].funnels;
-					List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, (datesandcountries[currentship] as List<datesandcountriesstruct>), cgdt);
+					string				currentship = categories[currentcategory][currentshipindexincategory].classname;
+					string				currentbowshape = categories[currentcategory][currentshipindexincategory].bowshape;
+					string				currentsuperstructures = categories[currentcategory][currentshipindexincategory].superstructures;
+					string				currentislands = categories[currentcategory][currentshipindexincategory].islands;
+					string				currentfunnels = categories[currentcategory][currentshipindexincategory].funnels;
+					List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, datesandcountries[currentship], cgdt);
 					if (filterresults[0] != null && filterresults[1] != null) {
 						return filterresults;
 					}
@@ -706,8 +706,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string				currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string				currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -734,8 +734,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string			currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string			currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -765,8 +765,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string			currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string			currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -796,8 +796,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string		currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string		currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -825,8 +825,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string		currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string		currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -853,8 +853,8 @@ namespace ObleZa.SilentHunter5 {
 				}
 				currentshipindexincategory--;
 				if (currentshipindexincategory < 0) {
-					string		currentcategory = availablecategories[currentcategoryindex] as string;
-					currentshipindexincategory = (categories[currentcategory] as List<categoriesstruct>).Count - 1;
+					string		currentcategory = availablecategories[currentcategoryindex];
+					currentshipindexincategory = categories[currentcategory].Count - 1;
 				}
 				NextShipInCategory(cgdt);
 			} catch (Exception exc) {
@@ -872,15 +872,15 @@ namespace ObleZa.SilentHunter5 {
 			try {
 				// Run through our category dictionary checking for the entered unit
 				for (int categoryindex = 0; categoryindex < availablecategories.Count; categoryindex++) {
-					for (int shipindex = 0; shipindex < (categories[availablecategories[categoryindex]] as List<categoriesstruct>).Count; shipindex++) {
+					for (int shipindex = 0; shipindex < categories[availablecategories[categoryindex]].Count; shipindex++) {
 						string				currentcategory2 = availablecategories[categoryindex];
-						categoriesstruct	displaytheclass = (categories[currentcategory2] as List<categoriesstruct>)[shipindex];
+						categoriesstruct	displaytheclass = categories[currentcategory2][shipindex];
 						string				currentship = displaytheclass.classname;
 						string				currentbowshape = displaytheclass.bowshape;
 						string				currentsuperstructures = displaytheclass.superstructures;
 						string				currentislands = displaytheclass.islands;
 						string				currentfunnels = displaytheclass.funnels;
-						List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, (datesandcountries[currentship] as List<datesandcountriesstruct>), cgdt);
+						List<string>		filterresults = CheckFilters(currentship, currentbowshape, currentsuperstructures, currentislands, currentfunnels, datesandcountries[currentship], cgdt);
 						// The filter test runs for every entry before the name comparison. It
 						// stays in front because a matching name still has to pass the filters.
 						if (filterresults[0] != null && filterresults[1] != null && currentship == unitname) {
