@@ -35,7 +35,7 @@ namespace ObleZa.SilentHunter5 {
 			string								shipnamesfile = Path.Combine(installpath, "data", "Roster", "Names.cfg");
 			string								soannamesfile = Path.Combine(installpath, "data", "Roster", "SOANNames.cfg");
 			List<string>						rawcountriesfromfile = new List<string>();
-			List<string>						rawcountriesfromfile2 = new List<string>();
+			List<string>						rawcountriesfromnamesfile = new List<string>();
 			List<string>						rawcategoryfromfile = new List<string>();
 			List<shipstruct>					shipnamesfromfiles = new List<shipstruct>();
 			Dictionary<string, string>			categoriesdictionary;
@@ -74,8 +74,8 @@ namespace ObleZa.SilentHunter5 {
 				if (RALSADEXFileUtils.FindHeaderRecursive(sr, "[Countries]", ";") == true) {
 					// This is the full list of countries and their equivalent names. We will use this to fill in missing names from SOANNames.cfg
 					Trace.Write("Retrieving all countries and their equivalent names from Names.cfg");
-					rawcountriesfromfile2 = RALSADEXFileUtils.GetHeaderContents(sr, "", ";");
-					Trace.Write("# countries in Names.cfg=" + rawcountriesfromfile2.Count);
+					rawcountriesfromnamesfile = RALSADEXFileUtils.GetHeaderContents(sr, "", ";");
+					Trace.Write("# countries in Names.cfg=" + rawcountriesfromnamesfile.Count);
 				}
 				sr.Close();
 			}
@@ -83,24 +83,24 @@ namespace ObleZa.SilentHunter5 {
 			// Create dictionaries from the above lists
 			categoriesdictionary = new Dictionary<string, string>();
 			countriesdictionary = new Dictionary<string, string>();
-			foreach (string countrypair2 in rawcountriesfromfile) {
+			foreach (string countryentry in rawcountriesfromfile) {
 				// Each entry is expected as key=value. Only the text before the first '=' and the
 				// text after it are used, both trimmed. An entry without '=' throws here.
-				countrypair = countrypair2.Split('=');
+				countrypair = countryentry.Split('=');
 				countriesdictionary[countrypair[0].Trim()] = countrypair[1].Trim();
 			}
 			Trace.WriteLine("Adding countries from Names.cfg not found in SOANNames.cfg to database");
-			foreach (string countrypair2 in rawcountriesfromfile2) {
-				countrypair = countrypair2.Split('=');
+			foreach (string countryentry in rawcountriesfromnamesfile) {
+				countrypair = countryentry.Split('=');
 				// SOANNames.cfg names take precedence. Names.cfg only adds countries that
 				// SOANNames.cfg does not already have.
 				if (!countriesdictionary.ContainsKey(countrypair[0].Trim())) {
-					Trace.WriteLine("Adding " + countrypair2 + " to database");
+					Trace.WriteLine("Adding " + countryentry + " to database");
 					countriesdictionary[countrypair[0].Trim()] = countrypair[1].Trim();
 				}
 			}
-			foreach (string categorypair2 in rawcategoryfromfile) {
-				categorypair = categorypair2.Split('=');
+			foreach (string categoryentry in rawcategoryfromfile) {
+				categorypair = categoryentry.Split('=');
 				categoriesdictionary[categorypair[0].Trim()] = categorypair[1].Trim();
 			}
 
@@ -873,8 +873,8 @@ namespace ObleZa.SilentHunter5 {
 				// Run through our category dictionary checking for the entered unit
 				for (int categoryindex = 0; categoryindex < availablecategories.Count; categoryindex++) {
 					for (int shipindex = 0; shipindex < categories[availablecategories[categoryindex]].Count; shipindex++) {
-						string				currentcategory2 = availablecategories[categoryindex];
-						categoriesstruct	displaytheclass = categories[currentcategory2][shipindex];
+						string				currentcategory = availablecategories[categoryindex];
+						categoriesstruct	displaytheclass = categories[currentcategory][shipindex];
 						string				currentship = displaytheclass.classname;
 						string				currentbowshape = displaytheclass.bowshape;
 						string				currentsuperstructures = displaytheclass.superstructures;
