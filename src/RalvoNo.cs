@@ -180,31 +180,31 @@ namespace ObleZa.SilentHunter5 {
 					datesandcountries[shipnamesfromfile.shipname] = new List<datesandcountriesstruct>();
 				}
 				// Run through the unit cfgs of every country and record the countries and dates of the units whose class name matches
-				string[]					objorunitsfolders = Directory.GetDirectories(Path.Combine(installpath, "data", "Roster"));		// Contains the names of countries
+				string[]					countryfolders = Directory.GetDirectories(Path.Combine(installpath, "data", "Roster"));		// Contains the names of countries
 				// The whole Roster folder is rescanned once for every ship. Every unit file is
 				// read, and its dates parsed, before its class is compared.
-				foreach (string objorunitsfolder in objorunitsfolders) {
-					string					objorunitsfoldername;
-					string					seafolder = objorunitsfolder;
+				foreach (string countrydirfolder in countryfolders) {
+					string					countryfoldername;
+					string					countryfolder = countrydirfolder;
 
 					// Find the last back backslash as any remaining characters are the country name
-					if (seafolder[seafolder.Length - 1] == Path.DirectorySeparatorChar) {
+					if (countryfolder[countryfolder.Length - 1] == Path.DirectorySeparatorChar) {
 						Trace.WriteLine("RalvoNo: \\ found as last character in country!");
-						seafolder = seafolder.Substring(0, seafolder.Length - 1);
+						countryfolder = countryfolder.Substring(0, countryfolder.Length - 1);
 					}
-					objorunitsfoldername = seafolder.Substring(seafolder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+					countryfoldername = countryfolder.Substring(countryfolder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 					// The above folder contains a Sea subfolders
-					if (Directory.Exists(Path.Combine(seafolder, "Sea"))) {
-						string[]			objorunitsfiles = Directory.GetFiles(Path.Combine(seafolder, "Sea"));
-						foreach (string objorunitscfg in objorunitsfiles) {
-							string			foundclassname = RALSADEXFileUtils.FindEntryInFile(objorunitscfg, "ClassName", true, ";");
-							string			foundappearancedatestring = RALSADEXFileUtils.FindEntryInFile(objorunitscfg, "AppearanceDate", true, ";");
+					if (Directory.Exists(Path.Combine(countryfolder, "Sea"))) {
+						string[]			countryunitfiles = Directory.GetFiles(Path.Combine(countryfolder, "Sea"));
+						foreach (string countryunitcfg in countryunitfiles) {
+							string			foundclassname = RALSADEXFileUtils.FindEntryInFile(countryunitcfg, "ClassName", true, ";");
+							string			foundappearancedatestring = RALSADEXFileUtils.FindEntryInFile(countryunitcfg, "AppearanceDate", true, ";");
 							// AppearanceDate is read as yyyyMMdd in fixed positions: characters
 							// 0-3 are the year, 4-5 the month, 6-7 the day. Example: "19391105"
 							// gives 5 Nov 1939. A missing entry, or text shorter than 8
 							// characters, throws here. Nothing in this constructor catches that.
 							DateTime		foundappearancedate = new DateTime(Convert.ToInt32(foundappearancedatestring.Substring(0, 4)), Convert.ToInt32(foundappearancedatestring.Substring(4, 2)), Convert.ToInt32(foundappearancedatestring.Substring(6, 2)), 0, 0, 0, 0);
-							string			founddisappearancedatestring = RALSADEXFileUtils.FindEntryInFile(objorunitscfg, "DisappearanceDate", true, ";");
+							string			founddisappearancedatestring = RALSADEXFileUtils.FindEntryInFile(countryunitcfg, "DisappearanceDate", true, ";");
 							// DisappearanceDate uses the same yyyyMMdd layout as AppearanceDate.
 							DateTime		founddisappearancedate = new DateTime(Convert.ToInt32(founddisappearancedatestring.Substring(0, 4)), Convert.ToInt32(founddisappearancedatestring.Substring(4, 2)), Convert.ToInt32(founddisappearancedatestring.Substring(6, 2)), 0, 0, 0, 0);
 							// Matching is on the class name from the Sea folder cfg, not on the
@@ -214,11 +214,11 @@ namespace ObleZa.SilentHunter5 {
 							if (shipnamesfromfile.sclass == foundclassname) {
 								// This is the same class as our current ship name, now go through any countries our current class is used by and add all appearance/disappearance dates that the class is used including their real country names
 								if (datesandcountries.ContainsKey(shipnamesfromfile.shipname)) {
-									string realactivecountryname = objorunitsfoldername;
-									if (countriesdictionary.ContainsKey(objorunitsfoldername)) {
-										realactivecountryname = countriesdictionary[objorunitsfoldername];
+									string realactivecountryname = countryfoldername;
+									if (countriesdictionary.ContainsKey(countryfoldername)) {
+										realactivecountryname = countriesdictionary[countryfoldername];
 									}
-									datesandcountries[shipnamesfromfile.shipname].Add(new datesandcountriesstruct(objorunitsfoldername, realactivecountryname, foundappearancedate, founddisappearancedate));
+									datesandcountries[shipnamesfromfile.shipname].Add(new datesandcountriesstruct(countryfoldername, realactivecountryname, foundappearancedate, founddisappearancedate));
 									// Only the first unit file in a country folder whose class
 									// matches is recorded. That gives at most one date range per
 									// country for each ship name.
