@@ -127,7 +127,6 @@ namespace ObleZa.SilentHunter5 {
 						string				foundsuperstructures = RALSADEXFileUtils.FindEntryInFile(seafoldercfg, "Superstructure", true, ";");
 						string				foundbowshape = RALSADEXFileUtils.FindEntryInFile(seafoldercfg, "BowShape", true, ";");
 						string				foundfunnels = RALSADEXFileUtils.FindEntryInFile(seafoldercfg, "Funnels", true, ";");
-						string				foundequivalentshipname2 = RALSADEXFileUtils.FindEntryInFile(seafoldercfg, "ClassName", true, ";");
 						// A unit with no RecManualCategory is left out of the manual entirely,
 						// because every lookup below is keyed on the category.
 						if (foundrecmanualcategory != null) {
@@ -143,12 +142,12 @@ namespace ObleZa.SilentHunter5 {
 								// name itself becomes the ship name.
 								string			foundshipname = RALSADEXFileUtils.FindEntryInFile(shipnamesfile, foundequivalentshipname, true, ";");
 								if (foundshipname != null) {
-									shipnamesfromfiles.Add(new shipstruct(seafoldername, foundshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname2));
+									shipnamesfromfiles.Add(new shipstruct(seafoldername, foundshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname));
 								} else {
-									shipnamesfromfiles.Add(new shipstruct(seafoldername, foundequivalentshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname2));
+									shipnamesfromfiles.Add(new shipstruct(seafoldername, foundequivalentshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname));
 								}
 							} else {
-								shipnamesfromfiles.Add(new shipstruct(seafoldername, foundequivalentshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname2));
+								shipnamesfromfiles.Add(new shipstruct(seafoldername, foundequivalentshipname, foundrecmanualcategory, foundislands, foundsuperstructures, foundbowshape, foundfunnels, foundequivalentshipname));
 							}
 						} else {
 							Trace.WriteLine(seafoldercfg + " recmanualcategory not found!");
